@@ -1,0 +1,9 @@
+using System;
+
+namespace com.evrivo.lib.parametrages.Commons.Attributes
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ParameterDeleteAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace com.evrivo.lib.parametrages.Commons.Exceptions
+{
+    public class ParametrableDeleteException : Exception
+    {
+        public ParametrableDeleteException(string message) : base(message)
+        {
+        }
+    }
+}

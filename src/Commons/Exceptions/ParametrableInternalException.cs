@@ -1,0 +1,11 @@
+using System;
+
+namespace com.evrivo.lib.parametrages.Commons.Exceptions
+{
+    public class ParametrableInternalException : Exception
+    {
+        public ParametrableInternalException(string message) : base(message)
+        {
+        }
+    }
+}

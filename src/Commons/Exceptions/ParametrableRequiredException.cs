@@ -1,0 +1,11 @@
+using System;
+
+namespace com.evrivo.lib.parametrages.Commons.Exceptions
+{
+    public class ParametrableRequiredException : Exception
+    {
+        public ParametrableRequiredException(string message) : base(message)
+        {
+        }
+    }
+}
