@@ -90,11 +90,10 @@ namespace com.evrivo.lib.parametrages.Back.Services.Implementations
 	        
         public async Task AddOrUpdate<T>(string serializedData) where T : class, IParametrable, new()
         {
-            var curentType = typeof(T);
         	// JSON "null" deserializes to null, and that null is passed on to AddOrUpdate
         	// unchanged.
         	var entityData = JsonConvert.DeserializeObject<T>(serializedData);        	
-	        await GetImplementation(curentType).AddOrUpdate(entityData);
+	        await GetImplementation(typeof(T)).AddOrUpdate(entityData);
         }
         /// <summary>
         /// Delete only needs the id, so it calls the implementation directly without generic
