@@ -329,13 +329,14 @@ namespace com.evrivo.lib.parametrages.Back.Extensions
             var iDao = ContainerManager.Resolve<IAsyncDao<T>>();
             // Soft-deleted rows are left out of the choices; the result maps Id to the display
             // text.
-            var ret = (await iDao.ListAsync(new Specification<T>(){Criteria = e => !e.Deleted})).ToList();
-            var ret2 = new Dictionary<string, string>();
-            var propertyInfo = typeof(T).GetProperty(propertyName) ?? throw new ParametrableConfigurationException($"La propriété {propertyName} n'est pas présente pour l'entitée {typeof(T)}");            foreach (var obj in ret)
+            var entities = (await iDao.ListAsync(new Specification<T>(){Criteria = e => !e.Deleted})).ToList();
+            var selectValues = new Dictionary<string, string>();
+            var propertyInfo = typeof(T).GetProperty(propertyName) ?? throw new ParametrableConfigurationException($"La propriété {propertyName} n'est pas présente pour l'entitée {typeof(T)}");
+            foreach (var obj in entities)
             {
-                ret2.Add(obj.Id, propertyInfo?.GetValue(obj)?.ToString() ?? "");
+                selectValues.Add(obj.Id, propertyInfo?.GetValue(obj)?.ToString() ?? "");
             }
-            return ret2;
+            return selectValues;
         }
         /// <summary>
         /// Checks run before any write: required fields first, then uniqueness excluding the
