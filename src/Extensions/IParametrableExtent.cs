@@ -223,7 +223,7 @@ namespace com.evrivo.lib.parametrages.Back.Extensions
             {
                 var dataEntity = new T();
                 dataEntity.Id = entity.Id;
-                var forgeinData = new Dictionary<string, string>();
+                var foreignData = new Dictionary<string, string>();
                 foreach (var editAttribute in parameterEditAttributes)
                 {
                     var val = editAttribute.PropertyInfo.GetValue(entity);
@@ -246,14 +246,14 @@ namespace com.evrivo.lib.parametrages.Back.Extensions
                         var value = prop != null ? prop.GetValue(obj) : "";
                         // Keys are display names, so two columns sharing a DisplayName make Add
                         // throw.
-                        forgeinData.Add(editAttribute.EditAttribute.DisplayName,value?.ToString() ?? "");
+                        foreignData.Add(editAttribute.EditAttribute.DisplayName,value?.ToString() ?? "");
                     }
                 }
                 data.Datas.Add(new ParameterEntityData<T>()
                 {
                     CanBeDeleted = !cantRemove.Contains(entity.Id),
                     Data = dataEntity,
-                    ForeignData = forgeinData
+                    ForeignData = foreignData
                 });
             }
             return data;
